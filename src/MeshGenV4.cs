@@ -1,0 +1,383 @@
+using UnityEngine;
+using System.Linq;
+
+//Has Edge Verts
+public class MeshGenV4 : IMeshGenerator
+{
+    public GenState state;
+    public int[] tris;
+    
+    public Vector3[] verts;
+
+    public Vector3[] normals;
+    
+    public Vector2[] uvs;
+
+    public Vector4[] tangents;
+    
+
+    public Vector3[] vertStripH;
+    public Vector3[] vertStripV;
+
+    public Vector3[] tempTan;
+    public Vector3[] tempTan2;
+
+    public MeshGenV4()
+    {
+        int MeshResolution = RenderSettings.Instance.MeshResolution;
+        // The interior starts at index (MeshResolution + 2) + 1, skipping the first ring row and
+        // the first column.
+        int totalVertices = (MeshResolution + 2) * (MeshResolution + 2);
+        verts = new Vector3[totalVertices];
+        vertStripH = new Vector3[MeshResolution + 1];
+        vertStripV = new Vector3[MeshResolution + 1];
+        normals = new Vector3[totalVertices];
+        uvs = new Vector2[totalVertices];
+        tangents = new Vector4[totalVertices];
+        tempTan = new Vector3[totalVertices];
+        tempTan2 = new Vector3[totalVertices];
+    }
+
+    public GenState State
+    {
+        get { return state; }
+        set { state = value; }
+    }
+
+    public int[] Tris
+    {
+        get
+        {
+            return tris;
+        }
+        set { tris = value; }
+    }
+
+    public Vector3[] Verts
+    {
+        get { return verts; }
+        set { verts = value; }
+    }
+
+    public Vector3[] Normals
+    {
+        get { return normals; }
+        set { normals = value; }
+    }
+
+    public Vector2[] Uvs
+    {
+        get { return uvs; }
+        set { uvs = value; }
+    }
+
+    public Vector4[] Tangents
+    {
+        get { return tangents; }
+        set { tangents = value; }
+    }
+
+    public void Collect()
+    {
+        if (state == GenState.Generating)
+        {
+            state = GenState.Aborted;
+        }
+        else
+        {
+            state = GenState.Idle;
+        }
+    }
+
+    public void GenMesh(CubeGen gen, IPlanetSampler planet)
+    {
+        try
+        {
+            state = GenState.Generating;
+
+            int MeshResolution = RenderSettings.Instance.MeshResolution;
+            //Calcualte Vertecies
+            float halfRes = MeshResolution / 2.0f;
+            Rect subRect = gen.subRect;
+            for (int i = 0; i < MeshResolution + 1; i++)
+            {
+                for (int j = 0; j < MeshResolution + 1; j++)
+                {
+                    float zVec = 0;
+                    float pXVal = subRect.x * (MeshResolution - 1) + i * subRect.width;
+                    float pYVal = subRect.y * (MeshResolution - 1) + j * subRect.height;
+                    float pZVal = zVec;
+                    float compX = (pXVal - halfRes + .5f) / (halfRes - .5f);
+                    float compY = (pYVal - halfRes + .5f) / (halfRes - .5f);
+                    float compZ = (pZVal - halfRes + .5f) / (halfRes - .5f);
+
+                    
+
+                    //Distortion
+                    float yComp = compY;
+                    float xComp = compX;
+                    float zComp = compZ;
+                    if (gen.distort)
+                    {
+                        yComp = compY * Mathf.Sqrt(1 - ((compX * compX) / 2) - ((compZ * compZ) / 2) + ((compX * compX) * (compZ * compZ) / 3));
+                        xComp = compX * Mathf.Sqrt(1 - ((compZ * compZ) / 2) - ((compY * compY) / 2) + ((compZ * compZ) * (compY * compY) / 3));
+                        zComp = compZ * Mathf.Sqrt(1 - ((compY * compY) / 2) - ((compX * compX) / 2) + ((compY * compY) * (compX * compX) / 3));
+                    }
+
+                    //All of the distorations are on a unit cube, adjust it to be planet.size
+                    yComp *= planet.Size;
+                    xComp *= planet.Size;
+                    zComp *= planet.Size;
+
+                    Vector3 point;
+                    switch (gen.side)
+                    {
+                        case Side.Top:
+                            {
+                                point = new Vector3(yComp, -zComp, xComp); // Top
+                                break;
+                            }
+                        case Side.Bottom:
+                            {
+                                point = new Vector3(-yComp, zComp, xComp); // Bottom
+                                break;
+                            }
+                        case Side.Left:
+                            {
+                                point = new Vector3(xComp, -yComp, zComp); // Left
+                                break;
+                            }
+                        case Side.Right:
+                            {
+                                point = new Vector3(-xComp, -yComp, -zComp); // Right
+                                break;
+                            }
+                        case Side.Front:
+                            {
+                                point = new Vector3(zComp, -yComp, -xComp); // Front
+                                break;
+                            }
+                        case Side.Back:
+                            {
+                                point = new Vector3(-zComp, -yComp, xComp); // Back
+                                break;
+                            }
+                        default:
+                            throw new System.InvalidOperationException("Unknown side!");
+                    }
+                    point *= .5f;
+
+                    if (gen.GenHeightOffset)
+                    {
+                        point += planet.SurfaceHeight * point.normalized * planet.GetHeight(point.normalized);
+                    }
+
+                    if (i == MeshResolution)
+                    {
+                        vertStripH[j] = point;
+
+                    }
+                    else if (j == MeshResolution)
+                    {
+                        vertStripV[i] = point;
+                    }
+                    else
+                    {
+                        // The skirt ring uses stride MeshResolution + 2, not MeshResolution.
+                        verts[(i + 1) * (MeshResolution + 2) + (j + 1)] = point;
+
+                        float u = (float)i / (MeshResolution - 1f);
+                        float v = (float)j / (MeshResolution - 1f);
+
+                        uvs[(i + 1) * (MeshResolution + 2) + (j + 1)] = new Vector2(u, v);
+                    }
+                }
+                if (state == GenState.Aborted)
+                {
+                    goto End;
+                }
+            }
+
+            //Generate Normals
+            for (int i = 0; i < MeshResolution; i++)
+            {
+                for (int j = 0; j < MeshResolution; j++)
+                {
+                    //Verts
+                    Vector3 centerVert = verts[(i + 1) * (MeshResolution + 2) + (j + 1)];
+                    // The right neighbour is one row further on, at stride MeshResolution + 2; the
+                    // up neighbour is the next element.
+                    Vector3 rightVert = (i == (MeshResolution - 1) ? vertStripH[j] : verts[(i + 1 + 1) * (MeshResolution + 2) + (j + 1)]);
+                    Vector3 upVert = (j == (MeshResolution - 1) ? vertStripV[i] : verts[(i + 1) * (MeshResolution + 2) + (j + 1) + 1]);
+
+                    //Vector Direction
+                    Vector3 rightVect = (rightVert - centerVert).normalized;
+                    Vector3 upVect = (upVert - centerVert).normalized;
+
+                    //Normals
+                    normals[(i + 1) * (MeshResolution + 2) + (j + 1)] = Vector3.Cross(rightVect, upVect).normalized;
+                }
+
+                if (state == GenState.Aborted)
+                {
+                    goto End;
+                }
+            }
+
+            // Increase Mesh Resolution by two to get the outer edge
+            MeshResolution += 2;
+            //Calcluatle Tris
+            int triTempTotalCount = (MeshResolution - 1) * (MeshResolution - 1) * 3 * 2;
+            tris = new int[triTempTotalCount];
+            int index = 0;
+            for (int i = 0; i < MeshResolution - 1; i++)
+            {
+                for (int j = 0; j < MeshResolution - 1; j++)
+                {
+                    //Triangle A
+                    tris[index++] = (i) * MeshResolution + (j);
+                    tris[index++] = (i + 1) * MeshResolution + (j);
+                    tris[index++] = (i) * MeshResolution + (j + 1);
+
+                    //Triangle B
+                    tris[index++] = (i + 1) * MeshResolution + (j);
+                    tris[index++] = (i + 1) * MeshResolution + (j + 1);
+                    tris[index++] = (i) * MeshResolution + (j + 1);
+                }
+                if (state == GenState.Aborted)
+                {
+                    goto End;
+                }
+            }
+            MeshResolution -= 2;
+
+            float oneUV = (1.0f / (MeshResolution - 1.0f));
+            // The ring vertices are scaled toward the centre by this factor. For example, with
+            // Size 1000, width 1 and MeshResolution 16, the divisor is 1000 / 16 / 4 = 15.625, so
+            // scaleVal is about 0.936.
+            float scaleVal = 1.0f - (1.0f / ((planet.Size / subRect.width) / MeshResolution / 4.0f)); //This is the magic number that Seams
+            //perpendicular outside sheet
+            for (int i = 0; i < (MeshResolution + 2); i++)
+            {
+                //Up
+                int firstSubject = i;
+                int secondSubject = (firstSubject + (MeshResolution + 2));
+                verts[firstSubject] = verts[secondSubject] * scaleVal;
+                normals[firstSubject] = normals[secondSubject];
+                // This copies tangents before GenTangents runs, so it copies the previous run's
+                // values, or zeros the first time.
+                tangents[firstSubject] = tangents[secondSubject];
+                uvs[firstSubject] = uvs[secondSubject] + new Vector2(-oneUV, 0);
+
+                //Down
+                firstSubject = i + (MeshResolution + 1) * (MeshResolution + 2);
+                secondSubject = i + (MeshResolution) * (MeshResolution + 2);
+                verts[firstSubject] = verts[secondSubject] * scaleVal;
+                normals[firstSubject] = normals[secondSubject];
+                tangents[firstSubject] = tangents[secondSubject];
+                uvs[firstSubject] = uvs[secondSubject] + new Vector2(oneUV, 0);
+            }
+            // The left and right pass runs after up and down, so the four corners take their
+            // values from ring vertices already filled.
+            for (int i = 0; i < (MeshResolution + 2); i++)
+            {
+                //Left
+                int firstSubject = i * (MeshResolution + 2);
+                int secondSubject = i * (MeshResolution + 2) + 1;
+                verts[firstSubject] = verts[secondSubject] * scaleVal;
+                normals[firstSubject] = normals[secondSubject];
+                tangents[firstSubject] = tangents[secondSubject];
+                uvs[firstSubject] = uvs[secondSubject] + new Vector2(0, -oneUV);
+
+                //Right
+                firstSubject = i * (MeshResolution + 2) + (MeshResolution + 1);
+                secondSubject = i * (MeshResolution + 2) + (MeshResolution);
+                verts[firstSubject] = verts[secondSubject] * scaleVal;
+                normals[firstSubject] = normals[secondSubject];
+                tangents[firstSubject] = tangents[secondSubject];
+                uvs[firstSubject] = uvs[secondSubject] + new Vector2(0, oneUV);
+            }
+
+            // Tangents come last so they include the ring triangles.
+            GenTangents();
+        }
+        catch (System.Exception e)
+        {
+            Debug.Log("There was an error in meshgen");
+            Debug.LogException(e);
+            // Unlike V3, an exception here ends the run Idle rather than Done.
+            state = GenState.Aborted;
+        }
+
+        End:
+        if (state == GenState.Aborted)
+        {
+            state = GenState.Idle;
+        }
+        else
+        {
+            state = GenState.Done;
+        }
+    }
+    private void GenTangents()
+    {
+        for (int i = 0; i < tris.Count(); i += 3)
+        {
+            int i1 = tris[i];
+            int i2 = tris[i + 1];
+            int i3 = tris[i + 2];
+
+            Vector3 v1 = verts[i1];
+            Vector3 v2 = verts[i2];
+            Vector3 v3 = verts[i3];
+
+            Vector2 w1 = uvs[i1];
+            Vector2 w2 = uvs[i2];
+            Vector2 w3 = uvs[i3];
+
+            float x1 = v2.x - v1.x;
+            float x2 = v3.x - v1.x;
+            float y1 = v2.y - v1.y;
+            float y2 = v3.y - v1.y;
+            float z1 = v2.z - v1.z;
+            float z2 = v3.z - v1.z;
+
+            float s1 = w2.x - w1.x;
+            float s2 = w3.x - w1.x;
+            float t1 = w2.y - w1.y;
+            float t2 = w3.y - w1.y;
+
+            float r = 1.0F / (s1 * t2 - s2 * t1);
+            Vector3 sdir = new Vector3((t2 * x1 - t1 * x2) * r, (t2 * y1 - t1 * y2) * r, (t2 * z1 - t1 * z2) * r);
+            Vector3 tdir = new Vector3((s1 * x2 - s2 * x1) * r, (s1 * y2 - s2 * y1) * r, (s1 * z2 - s2 * z1) * r);
+
+            tempTan[i1] += sdir;
+            tempTan[i2] += sdir;
+            tempTan[i3] += sdir;
+
+            tempTan2[i1] += tdir;
+            tempTan2[i2] += tdir;
+            tempTan2[i3] += tdir;
+        }
+
+        for (int i = 0; i < tempTan.Count(); i++)
+        {
+            Vector3 n = normals[i];
+            Vector3 t = tempTan[i];
+
+            // Gram-Schmidt orthogonalize
+            Vector3.OrthoNormalize(ref n, ref t);
+            tangents[i] = new Vector4(t.x, t.y, t.z);
+
+            // Calculate handedness
+            if (Vector3.Dot(Vector3.Cross(n, t), tempTan2[i]) < 0.0f)
+            {
+                tangents[i].w = -1.0f;
+            }
+            else
+            {
+                tangents[i].w = 1.0f;
+            }
+        }
+    }
+}

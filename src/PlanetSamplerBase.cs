@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Base sampler; subclasses override the three samplers and rebuild noise in Awake.
+/// </summary>
+public class PlanetSamplerBase : MonoBehaviour, IPlanetSampler
+{
+    static Dictionary<string, int> difficultyMultipliers;
+
+    [Range(0, 500000)]
+    [SerializeField]
+    private int seed;
+    public int Seed
+    {
+        get
+        {
+            return seed;
+        }
+        set
+        {
+            seed = value;
+        }
+    }
+
+    [SerializeField]
+    [Range(20000, 40000)]
+    private float size = 32000;
+    public float Size
+    {
+        get
+        {
+            return size;
+        }
+        set
+        {
+            size = value;
+        }
+    }
+
+    [Range(250, 1000)]
+    [SerializeField]
+    private float surfaceHeight = 500;
+    public float SurfaceHeight
+    {
+        get { return surfaceHeight; }
+        set { surfaceHeight = value; }
+    }
+
+    public virtual void Awake()
+    {
+
+    }
+
+    /// <summary>
+    /// Gives every public field and every private [SerializeField] field a random value within its
+    /// [Range]; fields without one are untouched.
+    /// </summary>
+    public virtual void Randomize()
+    {
+        FieldInfo[] fields = GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        foreach (FieldInfo field in fields)
+        {
+            if (field.IsPrivate && field.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
+            RandomizeField(field, this);
+        }
+        // Awake is called again so noise generators are rebuilt from the new values.
+        Awake();
+    }
+
+    void RandomizeField(FieldInfo fieldInfo, object target)
+    {
+        if (fieldInfo.GetCustomAttributes(typeof(RangeAttribute), false).Length > 0)
+        {
+            RangeAttribute attr = (RangeAttribute)fieldInfo.GetCustomAttributes(typeof(RangeAttribute), false)[0];
+            switch (fieldInfo.FieldType.ToString())
+            {
+                case "System.Single":
+                    fieldInfo.SetValue(target, Random.Range(attr.min, attr.max));
+                    break;
+                case "System.Int32":
+                    // Unity's int Random.Range excludes max, so an int field never reaches its
+                    // upper bound, e.g. seed stays below 500000.
+                    fieldInfo.SetValue(target, Random.Range((int)attr.min, (int)attr.max));
+                    break;
+
+                default:
+                    Debug.Log("UnkType: " + fieldInfo.FieldType.ToString());
+                    break;
+
+            }
+        }
+    }
+
+    public virtual float GetHeight(Vector3 pos)
+    {
+        return 0f;
+    }
+
+    public virtual float GetTemperature(Vector3 pos)
+    {
+        return 0f;
+    }
+
+    public virtual float GetMoisture(Vector3 pos)
+    {
+        return 0f;
+    }
+}

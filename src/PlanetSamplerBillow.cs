@@ -1,0 +1,60 @@
+using System;
+using LibNoise.Unity;
+using LibNoise.Unity.Generator;
+using LibNoise.Unity.Operator;
+using UnityEngine;
+
+/// <summary>
+/// Billow height; gen2, four times the frequency with seed+1, supplies temperature jitter and
+/// moisture.
+/// </summary>
+public class PlanetSamplerBillow : PlanetSamplerBase, IPlanetSampler
+{
+    private LibNoise.Unity.Generator.Billow gen;
+    private LibNoise.Unity.Generator.Billow gen2;
+
+    [Range(0f, 6f)]
+    public float frequency;
+    [Range(1f, 5f)]
+    public float lacunarity;
+    [Range(0f, 0.7f)]
+    public float persistence;
+    [Range(5, 15)]
+    public int octaves;
+    public float sunPower;
+    public float baseTemperature;
+
+    public override void Awake()
+    {
+        gen = new LibNoise.Unity.Generator.Billow(frequency, lacunarity, persistence, octaves, Seed, QualityMode.Medium);
+        gen2 = new LibNoise.Unity.Generator.Billow(frequency * 4, lacunarity, persistence, octaves, Seed + 1, QualityMode.Medium);
+    }
+
+    public override float GetHeight(Vector3 pos)
+    {
+        return (float)gen.GetValue(pos);
+    }
+
+    /// <summary>
+    /// Equator warmest, poles coldest; heights above 0.6 cool linearly; noise adds about ±0.1.
+    /// Example: y=0, height 0.8, noise 0 gives base + sunPower - 0.2 - 0.1.
+    /// </summary>
+    public override float GetTemperature(Vector3 pos)
+    {
+        pos = pos.normalized;
+        float dist = Mathf.Abs(pos.y);
+        float sun = (1f - dist);
+        float height = 0f;
+        float treg = GetHeight(pos);
+        if (treg > 0.6f)
+            height -= (treg - 0.6f) / 1f;
+        float rand = (float)gen2.GetValue(pos) * 0.2f;
+        return baseTemperature + sun * sunPower + height + (rand - 0.1f);
+    }
+
+    public override float GetMoisture(Vector3 pos)
+    {
+        // Halving the position samples gen2 at a coarser scale for moisture.
+        return (float)gen2.GetValue(pos / 2);
+    }
+}
