@@ -11,8 +11,7 @@ public class MeshGenV3 : IMeshGenerator
     public Vector3[] verts;
 
     /// <summary>
-    /// Tangent and bitangent sums per vertex. They are never cleared, so a second GenMesh on the
-    /// same instance adds onto the earlier sums.
+    /// Tangent and bitangent sums per vertex, cleared at the start of each GenTangents.
     /// </summary>
     public Vector3[] tempTan;
     public Vector3[] tempTan2;
@@ -294,6 +293,9 @@ public class MeshGenV3 : IMeshGenerator
     /// </summary>
     private void GenTangents()
     {
+        // The pool reuses this generator, so the sums of the patch built before are cleared first.
+        System.Array.Clear(tempTan, 0, tempTan.Length);
+        System.Array.Clear(tempTan2, 0, tempTan2.Length);
         for (int i = 0; i < tris.Count(); i += 3)
         {
             int i1 = tris[i];

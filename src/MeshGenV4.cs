@@ -321,6 +321,9 @@ public class MeshGenV4 : IMeshGenerator
     }
     private void GenTangents()
     {
+        // The pool reuses this generator, so the sums of the patch built before are cleared first.
+        System.Array.Clear(tempTan, 0, tempTan.Length);
+        System.Array.Clear(tempTan2, 0, tempTan2.Length);
         for (int i = 0; i < tris.Count(); i += 3)
         {
             int i1 = tris[i];

@@ -68,6 +68,70 @@ public partial class PlanetGenUI : MonoBehaviour {
 	
 	
 	
+	// First the sampler classes to pick from; then the picked sampler's fields, the features and Generate
+	private void NewPlanetWindow(int id)
+	{
+		Type[] types = Assembly.GetExecutingAssembly().GetTypes();
+		if (selectSampler)
+		{
+			foreach (Type type in types)
+			{
+				if (typeof(MonoBehaviour).IsAssignableFrom(type) && typeof(IPlanetSampler).IsAssignableFrom(type) && GUILayout.Button(type.Name))
+				{
+					Destroy(spawned);
+					// Kept inactive, so the sampler wakes only at Generate, with the values set here.
+					spawned = (GameObject)Instantiate(PlanetPrefab);
+					spawned.SetActive(false);
+					sampler = type;
+					aSampler = (IPlanetSampler)spawned.AddComponent(type);
+					features.Clear();
+					selectSampler = false;
+				}
+			}
+			return;
+		}
+		
+		// The fields Randomize sets: public ones and private [SerializeField] ones, base classes included.
+		for (Type type = sampler; type != typeof(MonoBehaviour); type = type.BaseType)
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (field.IsPublic || field.GetCustomAttributes(typeof(SerializeField), true).Length > 0)
+					FieldToUI(field, aSampler);
+			}
+		}
+		if (GUILayout.Button("Randomize"))
+			((PlanetSamplerBase)aSampler).Randomize();
+		
+		foreach (Type type in types)
+		{
+			if (type.IsClass && typeof(IPlanetFeature).IsAssignableFrom(type) && GUILayout.Button("Add " + type.Name))
+				features.Add(new FeatureUI((IPlanetFeature)spawned.AddComponent(type)));
+		}
+		foreach (FeatureUI ui in features)
+		{
+			ui.expand = GUILayout.Toggle(ui.expand, ui.feature.GetType().Name);
+			if (ui.expand)
+			{
+				foreach (FieldInfo field in ui.feature.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+					FieldToUI(field, ui.feature);
+			}
+			ui.remove = GUILayout.Button("Remove");
+			if (ui.remove)
+				Destroy((Component)ui.feature);
+		}
+		features.RemoveAll(ui => ui.remove);
+		
+		if (GUILayout.Button("Generate"))
+		{
+			spawned.SetActive(true);
+			foreach (FeatureUI ui in features)
+				ui.feature.Create();
+			showUI = false;
+			selectSampler = true;
+		}
+	}
+	
 	// A wall o' text, that converts variable fields into Unity GUI components
 	private void FieldToUI(FieldInfo fieldInfo, System.Object target)
 	{

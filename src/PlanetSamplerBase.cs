@@ -59,11 +59,14 @@ public class PlanetSamplerBase : MonoBehaviour, IPlanetSampler
     /// </summary>
     public virtual void Randomize()
     {
-        FieldInfo[] fields = GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        foreach (FieldInfo field in fields)
+        // Each class in the chain is read on its own, as a type's fields leave out its bases' private ones.
+        for (System.Type type = GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
         {
-            if (field.IsPrivate && field.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
-            RandomizeField(field, this);
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (field.IsPrivate && field.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
+                RandomizeField(field, this);
+            }
         }
         // Awake is called again so noise generators are rebuilt from the new values.
         Awake();

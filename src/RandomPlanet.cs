@@ -64,6 +64,15 @@ public partial class RandomPlanet : MonoBehaviour
         }
     }
 
+    void MakeRandomPlanet()
+    {
+        generatedPlanet = (GameObject)Instantiate(planetPrefab);
+        generatedPlanet.GetComponent<PlanetSamplerBase>().Randomize();
+        generatedPlanet.GetComponent<PlanetSettings>().material = TextureProviderManager.Instance.getPlanetMaterial();
+        // The next planet comes when the cool-down runs out.
+        coolDown = refreshSpeed;
+    }
+
     void KillPlanet()
     {
         RenderSettings.Instance.CurrentThreads = 0;

@@ -1,0 +1,12 @@
+/// <summary>
+/// The cube face a patch belongs to.
+/// </summary>
+public enum Side
+{
+    Top,
+    Bottom,
+    Left,
+    Right,
+    Front,
+    Back
+}
