@@ -30,10 +30,11 @@ public static class Levels
         Application.RegisterLevel("Solar", () => Level(Solar()));
     }
 
+    /// <summary>A root is built inactive, to be activated once set up; a child stays active.</summary>
     static GameObject Make(string name, Transform parent)
     {
         var go = new GameObject(name);
-        go.SetActive(false);
+        go.SetActive(parent != null);
         go.transform.parent = parent;
         go.transform.localPosition = Vector3.zero;
         return go;
@@ -50,7 +51,6 @@ public static class Levels
     static GameObject Planet(string name, Type sampler, Transform parent)
     {
         var planet = Make(name, parent);
-        planet.SetActive(parent != null);
         planet.AddComponent<PlanetSettings>().material = new Material(name);
         if (sampler != null) SetUp((IPlanetSampler)planet.AddComponent(sampler));
         foreach (Side side in Enum.GetValues(typeof(Side)))
@@ -154,7 +154,6 @@ public static class Levels
         var ship = Make("Space_Shooter", null);
         ship.transform.position = new Vector3(0f, 0f, -50000f);
         var particles = Make("Particles", ship.transform);
-        particles.SetActive(true);
         particles.AddComponent<ParticleRenderer>();
         particles.AddComponent<ParticleAnimator>();
         particles.AddComponent<ParticleEmitter>();

@@ -102,7 +102,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in Live())
             {
-                if (Runs(b)) Send(b, message);
+                if (Runs(b) && b.started) Send(b, message);
             }
         }
 
@@ -130,7 +130,7 @@ namespace UnityEngine
             Broadcast("LateUpdate");
             foreach (Camera cam in Alive().Where(g => g.activeInHierarchy).Select(g => g.camera).Where(c => c != null && c.enabled))
             {
-                foreach (MonoBehaviour b in cam.gameObject.components.OfType<MonoBehaviour>().Where(Runs).ToList())
+                foreach (MonoBehaviour b in cam.gameObject.components.OfType<MonoBehaviour>().Where(b => Runs(b) && b.started).ToList())
                 {
                     Send(b, "OnPreRender");
                     Send(b, "OnRenderImage", source, destination);
@@ -286,16 +286,23 @@ namespace UnityEngine
         public static int height { get { return 720; } }
     }
 
-    /// <summary>The engine's log: printed to standard error and kept, so a run can be checked for errors.</summary>
+    /// <summary>
+    /// The engine's log: kept, so a run can be checked for errors, and printed to standard error,
+    /// each distinct message once, as the console's Collapse does.
+    /// </summary>
     public static class Debug
     {
         public static readonly List<string> History = new List<string>();
+        static readonly HashSet<string> printed = new HashSet<string>();
 
         static void Write(string kind, object message)
         {
             string line = kind + ": " + message;
-            lock (History) History.Add(line);
-            Console.Error.WriteLine(line);
+            lock (History)
+            {
+                if (printed.Add(line)) Console.Error.WriteLine(line);
+                History.Add(line);
+            }
         }
 
         public static void Log(object message) { Write("Log", message); }

@@ -28,6 +28,8 @@ static class Play
         }
     }
 
+    public static void Frames(int count) { Program.Frames(count); }
+
     public static void Click(string text)
     {
         GUI.QueueClick(text);

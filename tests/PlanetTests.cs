@@ -1,0 +1,120 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Planets in the levels: generation, level of detail, samplers, scatter and features.</summary>
+public class PlanetTests
+{
+    static bool Shows(Component c) { return c.GetComponent<MeshRenderer>().enabled; }
+
+    [Fact]
+    public void PricklyBuildsItsSixFacesOnThePoolAndShowsThemTogether()
+    {
+        Play.Load("Prickly");
+        var planet = Play.Find("Prickly");
+        var settings = RenderSettings.Instance;
+        var faces = Play.Faces(planet);
+        int most = 0;
+        Play.Until(() =>
+        {
+            most = Math.Max(most, settings.CurrentThreads);
+            Assert.True(faces.All(f => f.Ready) || !faces.Any(Shows));
+            return planet.GetComponent<PlanetSettings>().baseGenerated;
+        });
+
+        Assert.Equal(6, faces.Length);
+        Assert.InRange(most, 1, settings.ThreadLimit);
+        Assert.Equal(0, settings.CurrentThreads);
+        Assert.All(faces, f => Assert.True(f.Ready && Shows(f)));
+        Assert.All(faces, f => Assert.Equal(18 * 18, f.GetComponent<MeshFilter>().mesh.vertexCount));
+        var textures = faces.Select(f => f.GetComponent<MeshRenderer>().sharedMaterial.mainTexture).ToList();
+        Assert.All(textures, t => Assert.Equal(32, t.width));
+        Assert.Equal(6, textures.Distinct().Count());
+    }
+
+    [Fact]
+    public void AFaceSplitsAsTheShipComesCloseAndMergesAsItLeaves()
+    {
+        Play.Load("Prickly");
+        var planet = Play.Find("Prickly");
+        Play.Generated(planet);
+        var face = Play.Faces(planet).First(f => f.side == Side.Front);
+        var ship = Play.Find("Space_Shooter").transform;
+        Vector3 middle = face.GetComponent<MeshFilter>().mesh.vertices[9 * 18 + 9];
+        ship.position = middle.normalized * (middle.magnitude + 200f);
+
+        Play.Until(() => !Shows(face));
+        Assert.Equal(4, face.children.Length);
+        Assert.All(face.children, c => Assert.True(c.Ready && Shows(c) && c.SubDivs == 2));
+        Assert.Equal(4, face.children.Select(c => c.subRect.x * 2 + c.subRect.y).Distinct().Count());
+
+        ship.position = new Vector3(0f, 0f, -300000f);
+        Play.Until(() => face.children == null && Shows(face));
+        Assert.Equal(6, planet.transform.childCount);
+        Assert.Equal(0, face.transform.childCount);
+    }
+
+    [Fact]
+    public void EverySamplerGivesAPlanetWhoseHeightsVary()
+    {
+        foreach (string level in new[] { "Menu", "Prickly", "Earthlike", "Random", "Solar" })
+        {
+            Play.Load(level);
+            Play.Frames(2);
+            var planet = UnityEngine.Object.FindObjectOfType<PlanetSettings>().gameObject;
+            Play.Generated(planet);
+            var radii = Play.Faces(planet).SelectMany(f => f.GetComponent<MeshFilter>().mesh.vertices.Skip(19).Take(15)).Select(v => v.magnitude).ToList();
+            var sampler = (IPlanetSampler)planet.GetComponent(typeof(IPlanetSampler));
+            Assert.True(radii.Max() - radii.Min() > sampler.SurfaceHeight * 0.1f, level);
+        }
+    }
+
+    [Fact]
+    public void EarthlikeScattersGrassAndRocksUnlessTheSettingsTurnThemOff()
+    {
+        Play.Load("Earthlike");
+        var planet = Play.Find("Earthlike");
+        Func<string, int> count = name => Play.Faces(planet).Sum(f => Enumerable.Range(0, f.transform.childCount).Count(i => f.transform.GetChild(i).name == name && f.transform.GetChild(i).gameObject.activeSelf));
+        Play.Until(() => count("Grass(Clone)") > 6 * 200 && count("Rock(Clone)") > 6 * 50);
+
+        Play.Load("Earthlike");
+        RenderSettings.Instance.Grass = false;
+        RenderSettings.Instance.Features = false;
+        planet = Play.Find("Earthlike");
+        Play.Generated(planet);
+        Play.Frames(20);
+        Assert.Equal(0, count("Grass(Clone)") + count("Rock(Clone)"));
+    }
+
+    [Fact]
+    public void WaterAndMoonShowOnceTheirPlanetIsGenerated()
+    {
+        Play.Load("Earthlike");
+        var planet = Play.Find("Earthlike");
+        var sampler = (IPlanetSampler)planet.GetComponent(typeof(IPlanetSampler));
+        Play.Frames(1);
+        var water = planet.transform.GetChild(planet.transform.childCount - 1).gameObject;
+        Assert.Equal("Water(Clone)", water.name);
+        Play.Until(() =>
+        {
+            Assert.True(!water.activeSelf || planet.GetComponent<PlanetSettings>().baseGenerated);
+            return water.activeSelf;
+        });
+        Assert.Equal(Vector3.one * sampler.Size, water.transform.localScale);
+
+        Play.Load("Solar");
+        planet = Play.Find("Solar");
+        Play.Frames(1);
+        var moon = UnityEngine.Object.FindObjectOfType<Orbit>();
+        Assert.Null(moon);
+        Play.Until(() => (moon = UnityEngine.Object.FindObjectOfType<Orbit>()) != null);
+        Assert.True(planet.GetComponent<PlanetSettings>().baseGenerated);
+        Vector3 before = moon.transform.position;
+        Play.Frames(30);
+        Assert.Same(planet.transform, moon.target);
+        Assert.InRange(Vector3.Distance(moon.transform.position, planet.transform.position), moon.distance - 1f, moon.distance + 1f);
+        Assert.True(Vector3.Distance(before, moon.transform.position) > 1f);
+        Play.Generated(moon.gameObject);
+    }
+}
