@@ -107,7 +107,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
+        public bool enabled { get; set; } = true;
         Material shared;
         bool ownCopy;
 
