@@ -186,7 +186,8 @@ public static class Levels
         if (planet != null) fixer.planet = planet.GetComponent<PlanetSettings>();
         ship.AddComponent<ShipControl>().fix = fixer;
 
-        foreach (GameObject go in new[] { camera, far, sun, ship, planet })
+        // The ship wakes first, so that RenderSettings finds it, as it would in a loaded scene.
+        foreach (GameObject go in new[] { ship, far, sun, camera, planet })
         {
             if (go != null) go.SetActive(true);
         }
