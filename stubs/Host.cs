@@ -286,22 +286,17 @@ namespace UnityEngine
         public static int height { get { return 720; } }
     }
 
-    /// <summary>
-    /// The engine's log: kept, so a run can be checked for errors, and printed to standard error,
-    /// each distinct message once, as the console's Collapse does.
-    /// </summary>
+    /// <summary>The engine's log, on standard error: each distinct message once, as the console's Collapse shows it.</summary>
     public static class Debug
     {
-        public static readonly List<string> History = new List<string>();
         static readonly HashSet<string> printed = new HashSet<string>();
 
         static void Write(string kind, object message)
         {
             string line = kind + ": " + message;
-            lock (History)
+            lock (printed)
             {
                 if (printed.Add(line)) Console.Error.WriteLine(line);
-                History.Add(line);
             }
         }
 

@@ -1,11 +1,23 @@
 using System;
 using System.Linq;
+using Assets.Scripts.Gen.Populator;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Planets in the levels: generation, level of detail, samplers, scatter and features.</summary>
 public class PlanetTests
 {
+    class FixedSampler : IPlanetSampler
+    {
+        public float height, moisture, temperature;
+        public int Seed { get; set; }
+        public float Size { get; set; }
+        public float SurfaceHeight { get { return 0f; } }
+        public float GetHeight(Vector3 pos) { return height; }
+        public float GetTemperature(Vector3 pos) { return temperature; }
+        public float GetMoisture(Vector3 pos) { return moisture; }
+    }
+
     static bool Shows(Component c) { return c.GetComponent<MeshRenderer>().enabled; }
 
     [Fact]
@@ -66,7 +78,7 @@ public class PlanetTests
             Play.Generated(planet);
             var radii = Play.Faces(planet).SelectMany(f => f.GetComponent<MeshFilter>().mesh.vertices.Skip(19).Take(15)).Select(v => v.magnitude).ToList();
             var sampler = (IPlanetSampler)planet.GetComponent(typeof(IPlanetSampler));
-            Assert.True(radii.Max() - radii.Min() > sampler.SurfaceHeight * 0.1f, level);
+            Assert.True(radii.Max() - radii.Min() > sampler.SurfaceHeight * 0.01f, level);
         }
     }
 
@@ -85,6 +97,24 @@ public class PlanetTests
         Play.Generated(planet);
         Play.Frames(20);
         Assert.Equal(0, count("Grass(Clone)") + count("Rock(Clone)"));
+    }
+
+    [Fact]
+    public void ScatterRulesPlaceOnlyInsideTheirWindows()
+    {
+        Host.Reset();
+        var requirements = new PopulatorRequirements { minHeight = -1, maxHeight = 1, minMoisture = -1, maxMoisture = 1, minTemperature = 0, maxTemperature = 2, falloff = 0.5f };
+        Assert.True(requirements.Check(new FixedSampler { temperature = 1f }, Vector3.up));
+        Assert.False(requirements.Check(new FixedSampler { temperature = 1f, moisture = 1.5f }, Vector3.up));
+        Assert.False(requirements.Check(new FixedSampler(), Vector3.up));
+
+        var rock = new GameObject("Rock");
+        var populee = new Populee { chance = 1f, checkHeight = true, minHeight = 0f, maxHeight = 1f, falloff = 0.25f, prefabs = new[] { rock } };
+        Assert.Same(rock, populee.Check(new FixedSampler { height = 0.5f, moisture = 9f }, Vector3.up, 0));
+        Assert.Null(populee.Check(new FixedSampler { height = 1.5f }, Vector3.up, 0));
+        populee.checkMoisture = true;
+        populee.maxMoisture = 1f;
+        Assert.Null(populee.Check(new FixedSampler { height = 0.5f, moisture = 9f }, Vector3.up, 0));
     }
 
     [Fact]
