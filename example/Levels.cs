@@ -184,7 +184,9 @@ public static class Levels
         var fixer = ship.AddComponent<RenderSettingsFixer>();
         fixer.cam = cam;
         if (planet != null) fixer.planet = planet.GetComponent<PlanetSettings>();
-        ship.AddComponent<ShipControl>().fix = fixer;
+        var control = ship.AddComponent<ShipControl>();
+        control.fix = fixer;
+        control.turnSpeed = 1f;
 
         // The ship wakes first, so that RenderSettings finds it, as it would in a loaded scene.
         foreach (GameObject go in new[] { ship, far, sun, camera, planet })

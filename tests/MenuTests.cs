@@ -155,6 +155,11 @@ public class MenuTests
         Input.QueueKey(KeyCode.Delete, 1);
         Play.Frames(1);
         Assert.Equal(0f, ship.targetspeed);
+        Input.SetAxis("Pitch", 1f);
+        Play.Frames(1);
+        Input.SetAxis("Pitch", 0f);
+        Assert.NotEqual(Vector3.forward, ship.transform.forward);
+        ship.transform.rotation = Quaternion.identity;
 
         Assert.Equal(Mathf.Max(1, fixer.DistanceToSurface / 100), cam.nearClipPlane);
         Assert.Equal(fixer.DistanceToPlanet * 1.5f, cam.farClipPlane);

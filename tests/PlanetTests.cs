@@ -40,8 +40,10 @@ public class PlanetTests
         Assert.Equal(0, settings.CurrentThreads);
         Assert.All(faces, f => Assert.True(f.Ready && Shows(f)));
         Assert.All(faces, f => Assert.Equal(18 * 18, f.GetComponent<MeshFilter>().mesh.vertexCount));
-        var textures = faces.Select(f => f.GetComponent<MeshRenderer>().sharedMaterial.mainTexture).ToList();
-        Assert.All(textures, t => Assert.Equal(32, t.width));
+        Assert.All(faces, f => Assert.Equal(17 * 17 * 6, f.GetComponent<MeshFilter>().mesh.GetIndices(0).Length));
+        var textures = faces.Select(f => (Texture2D)f.GetComponent<MeshRenderer>().sharedMaterial.mainTexture).ToList();
+        Assert.All(textures, t => Assert.Equal(32 * 32, t.GetPixels32().Length));
+        Assert.All(textures, t => Assert.True(t.GetPixels32().Select(c => c.g).Distinct().Count() > 10));
         Assert.Equal(6, textures.Distinct().Count());
     }
 
