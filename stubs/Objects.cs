@@ -214,7 +214,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
-        public string tag { get { return go.tag; } }
 
         /// <summary>The legacy Unity 4 flag: the component's object's activeSelf.</summary>
         public bool active
