@@ -34,11 +34,7 @@ public class ConfigurableTests
         Assert.Equal((float)expected.GetValue(direction), sampler.GetHeight(direction));
         var water = planet.transform.GetChild(planet.transform.childCount - 1).gameObject;
         Assert.Equal("Water(Clone)", water.name);
-        Play.Until(() =>
-        {
-            Assert.True(!water.activeSelf || planet.GetComponent<PlanetSettings>().baseGenerated);
-            return water.activeSelf;
-        });
+        Play.ShowsOnceGenerated(water, planet);
         Assert.Contains("[Click me!]", GUI.Drawn);
         Play.Click("Click me!");
         Play.Frames(1);

@@ -128,11 +128,7 @@ public class PlanetTests
         Play.Frames(1);
         var water = planet.transform.GetChild(planet.transform.childCount - 1).gameObject;
         Assert.Equal("Water(Clone)", water.name);
-        Play.Until(() =>
-        {
-            Assert.True(!water.activeSelf || planet.GetComponent<PlanetSettings>().baseGenerated);
-            return water.activeSelf;
-        });
+        Play.ShowsOnceGenerated(water, planet);
         Assert.Equal(Vector3.one * sampler.Size, water.transform.localScale);
 
         Play.Load("Solar");

@@ -43,6 +43,16 @@ static class Play
         return Enumerable.Range(0, planet.transform.childCount).Select(i => planet.transform.GetChild(i).GetComponent<CubeGen>()).Where(c => c != null).ToArray();
     }
 
+    /// <summary>Runs until the feature shows, checking that it never shows before its planet's base is generated.</summary>
+    public static void ShowsOnceGenerated(GameObject feature, GameObject planet)
+    {
+        Until(() =>
+        {
+            Assert.True(!feature.activeSelf || planet.GetComponent<PlanetSettings>().baseGenerated);
+            return feature.activeSelf;
+        });
+    }
+
     public static void Generated(GameObject planet)
     {
         Until(() => planet.GetComponent<PlanetSettings>().baseGenerated);
