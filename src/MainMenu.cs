@@ -21,7 +21,9 @@ public class MainMenu : MonoBehaviour {
 	void OnGUI () {
 		if (fadeIn) 
 		{
-			alpha -= fadeSpeed * Time.deltaTime;
+			// OnGUI runs for each GUI event; the fade steps once a frame, on the repaint.
+			if (Event.current.type == EventType.Repaint)
+				alpha -= fadeSpeed * Time.deltaTime;
 			if (alpha < 0) {
 				fadeIn = false;
 			}

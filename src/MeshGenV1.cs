@@ -74,12 +74,16 @@ public class MeshGenV1 : IMeshGenerator {
 	public	void Collect()
 	{
 		// Collecting during generation flags it to stop; otherwise it returns to Idle for reuse.
-		if(state == GenState.Generating)
+		// Locked with the end of GenMesh, so an abort can't land after Done and leave it Aborted.
+		lock (this)
 		{
-			state = GenState.Aborted;
-		}else
-		{
-			state = GenState.Idle;
+			if(state == GenState.Generating)
+			{
+				state = GenState.Aborted;
+			}else
+			{
+				state = GenState.Idle;
+			}
 		}
 	}
 	
@@ -232,14 +236,18 @@ public class MeshGenV1 : IMeshGenerator {
 		{
 			Debug.Log("There was an error in meshgen");
 			Debug.LogException(e);
+			state = GenState.Aborted;
 		}
-		// Errors are logged and fall through, so a failed job still reaches Done unless aborted.
-		if(state == GenState.Aborted)
+		// A failed or aborted job ends Idle; otherwise Done.
+		lock (this)
 		{
-			state = GenState.Idle;
-		}else
-		{
-			state = GenState.Done;
+			if(state == GenState.Aborted)
+			{
+				state = GenState.Idle;
+			}else
+			{
+				state = GenState.Done;
+			}
 		}
 	}
 	#endregion

@@ -77,12 +77,16 @@ public class MeshGenV2 : IMeshGenerator
     /// </summary>
     public void Collect()
     {
-        if (state == GenState.Generating)
+        // Locked with the end of GenMesh, so an abort can't land after Done and leave it Aborted.
+        lock (this)
         {
-            state = GenState.Aborted;
-        }
-        else {
-            state = GenState.Idle;
+            if (state == GenState.Generating)
+            {
+                state = GenState.Aborted;
+            }
+            else {
+                state = GenState.Idle;
+            }
         }
     }
 
@@ -242,12 +246,15 @@ public class MeshGenV2 : IMeshGenerator
             }
         }
         // Done only if Collect did not abort during the run.
-        if (state != GenState.Aborted)
+        lock (this)
         {
-            state = GenState.Done;
-        }
-        else {
-            state = GenState.Idle;
+            if (state != GenState.Aborted)
+            {
+                state = GenState.Done;
+            }
+            else {
+                state = GenState.Idle;
+            }
         }
     }
 }

@@ -78,13 +78,17 @@ public class MeshGenV3 : IMeshGenerator
 
     public void Collect()
     {
-        if (state == GenState.Generating)
+        // Locked with the end of GenMesh, so an abort can't land after Done and leave it Aborted.
+        lock (this)
         {
-            state = GenState.Aborted;
-        }
-        else
-        {
-            state = GenState.Idle;
+            if (state == GenState.Generating)
+            {
+                state = GenState.Aborted;
+            }
+            else
+            {
+                state = GenState.Idle;
+            }
         }
     }
 
@@ -270,20 +274,25 @@ public class MeshGenV3 : IMeshGenerator
         {
             Debug.Log("There was an error in meshgen");
             Debug.LogException(e);
+            state = GenState.Aborted;
+            goto End;
         }
 
-        // Tangents need tris, verts, uvs and normals, so they must be built last. An abort jumps
-        // past this call.
+        // Tangents need tris, verts, uvs and normals, so they must be built last. An abort or an
+        // error jumps past this call.
         GenTangents();
 
         End:
-        if (state == GenState.Aborted)
+        lock (this)
         {
-            state = GenState.Idle;
-        }
-        else
-        {
-            state = GenState.Done;
+            if (state == GenState.Aborted)
+            {
+                state = GenState.Idle;
+            }
+            else
+            {
+                state = GenState.Done;
+            }
         }
     }
 

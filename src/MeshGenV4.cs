@@ -79,13 +79,17 @@ public class MeshGenV4 : IMeshGenerator
 
     public void Collect()
     {
-        if (state == GenState.Generating)
+        // Locked with the end of GenMesh, so an abort can't land after Done and leave it Aborted.
+        lock (this)
         {
-            state = GenState.Aborted;
-        }
-        else
-        {
-            state = GenState.Idle;
+            if (state == GenState.Generating)
+            {
+                state = GenState.Aborted;
+            }
+            else
+            {
+                state = GenState.Idle;
+            }
         }
     }
 
@@ -305,18 +309,21 @@ public class MeshGenV4 : IMeshGenerator
         {
             Debug.Log("There was an error in meshgen");
             Debug.LogException(e);
-            // Unlike V3, an exception here ends the run Idle rather than Done.
+            // An exception here ends the run Idle rather than Done.
             state = GenState.Aborted;
         }
 
         End:
-        if (state == GenState.Aborted)
+        lock (this)
         {
-            state = GenState.Idle;
-        }
-        else
-        {
-            state = GenState.Done;
+            if (state == GenState.Aborted)
+            {
+                state = GenState.Idle;
+            }
+            else
+            {
+                state = GenState.Done;
+            }
         }
     }
     private void GenTangents()

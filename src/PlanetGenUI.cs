@@ -175,12 +175,15 @@ public partial class PlanetGenUI : MonoBehaviour {
 			switch (fieldInfo.FieldType.ToString()) 
 			{
 			case "System.Single":
-				// Convert throws FormatException on text that does not parse, such as an empty
-				// field, which happens partway through the layout.
-				fieldInfo.SetValue(target, Convert.ToSingle(GUILayout.TextField(fieldInfo.GetValue(target).ToString())));
+				// Text that does not parse, such as an empty field, keeps the value.
+				float single;
+				if (float.TryParse(GUILayout.TextField(fieldInfo.GetValue(target).ToString()), out single))
+					fieldInfo.SetValue(target, single);
 			break;
 			case "System.Int32":
-				fieldInfo.SetValue(target, Convert.ToInt32(GUILayout.TextField(fieldInfo.GetValue(target).ToString())));
+				int integer;
+				if (int.TryParse(GUILayout.TextField(fieldInfo.GetValue(target).ToString()), out integer))
+					fieldInfo.SetValue(target, integer);
 			break;
 			case "System.Boolean":
 				fieldInfo.SetValue(target, Convert.ToBoolean(GUILayout.Toggle((bool)fieldInfo.GetValue(target), "!")));

@@ -190,17 +190,17 @@ public class RenderSettings : MonoBehaviour
 		set {
 			if (particles != value) {
 				particles = value;
-				Array.ForEach(ship.GetComponentsInChildren(typeof(ParticleRenderer)) ,
+				Array.ForEach(ship.GetComponentsInChildren(typeof(ParticleRenderer), true) ,
 					delegate(Component x) {
-						x.active = false;
+						x.active = value;
 					});
-				Array.ForEach(ship.GetComponentsInChildren(typeof(ParticleAnimator)) ,
+				Array.ForEach(ship.GetComponentsInChildren(typeof(ParticleAnimator), true) ,
 					delegate(Component x) {
-						x.active = false;
+						x.active = value;
 					});
-				Array.ForEach(ship.GetComponentsInChildren(typeof(ParticleEmitter)) ,
+				Array.ForEach(ship.GetComponentsInChildren(typeof(ParticleEmitter), true) ,
 					delegate(Component x) {
-						x.active = false;
+						x.active = value;
 					});
 			}
 		}

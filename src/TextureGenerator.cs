@@ -24,13 +24,17 @@ public class TextureGenerator
     /// </summary>
     public void Collect()
     {
-        if (state == GenState.Generating)
+        // Locked with the end of GenTexture, so an abort can't land after Done and leave it Aborted.
+        lock (this)
         {
-            state = GenState.Aborted;
-        }
-        else
-        {
-            state = GenState.Idle;
+            if (state == GenState.Generating)
+            {
+                state = GenState.Aborted;
+            }
+            else
+            {
+                state = GenState.Idle;
+            }
         }
     }
 
@@ -111,13 +115,16 @@ public class TextureGenerator
             state = GenState.Aborted;
         }
         // An aborted or failed job goes straight back to Idle; otherwise Done waits for Collect.
-        if (state == GenState.Aborted)
+        lock (this)
         {
-            state = GenState.Idle;
-        }
-        else
-        {
-            state = GenState.Done;
+            if (state == GenState.Aborted)
+            {
+                state = GenState.Idle;
+            }
+            else
+            {
+                state = GenState.Done;
+            }
         }
     }
 

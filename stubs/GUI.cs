@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUISkin): each
 // control adds a line to the frame's screen instead of drawing. A Button or Toggle whose text
 // matches a queued click is pressed in the next frame; a TextField or HorizontalSlider drawn after
-// a Label whose text matches a queued entry returns that entry.
+// a Label whose text matches a queued entry returns that entry. OnGUI runs once a frame, as the
+// repaint event.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -14,6 +15,17 @@ namespace UnityEngine
 
     public class GUILayoutOption
     {
+    }
+
+    public enum EventType
+    {
+        Repaint
+    }
+
+    public class Event
+    {
+        public static Event current = new Event();
+        public EventType type = EventType.Repaint;
     }
 
     public static class GUI

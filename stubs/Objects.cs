@@ -175,19 +175,19 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() { return Subtree().SelectMany(g => g.components.OfType<T>()).ToArray(); }
 
-        public Component[] GetComponentsInChildren(Type type)
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
-            return Subtree().SelectMany(g => g.components.Where(type.IsInstanceOfType)).ToArray();
+            return Subtree(includeInactive).SelectMany(g => g.components.Where(type.IsInstanceOfType)).ToArray();
         }
 
-        /// <summary>This object and its active descendants, when it is active itself.</summary>
-        IEnumerable<GameObject> Subtree()
+        /// <summary>This object and its active descendants, when it is active itself; with includeInactive, all of them.</summary>
+        IEnumerable<GameObject> Subtree(bool includeInactive = false)
         {
-            if (!activeInHierarchy) yield break;
+            if (!includeInactive && !activeInHierarchy) yield break;
             yield return this;
             for (int i = 0; i < transform.childCount; i++)
             {
-                foreach (GameObject g in transform.GetChild(i).gameObject.Subtree()) yield return g;
+                foreach (GameObject g in transform.GetChild(i).gameObject.Subtree(includeInactive)) yield return g;
             }
         }
 

@@ -18,6 +18,9 @@ public class ConfigurableTests
         Play.Click("PlanetSamplerRidgedMultifractal");
         var planet = ui.spawned;
         Assert.False(planet.activeSelf);
+        GUI.QueueEntry("sunPower", "");
+        Play.Frames(1);
+        Assert.Contains("[Generate]", GUI.Drawn);
         GUI.QueueEntry("frequency", "6");
         Play.Click("Add PlanetFeatureMoon");
         Play.Click("Remove");
@@ -29,6 +32,7 @@ public class ConfigurableTests
         Assert.Null(planet.GetComponent<PlanetFeatureMoon>());
         var sampler = planet.GetComponent<PlanetSamplerRidgedMultifractal>();
         Assert.Equal(6f, sampler.frequency);
+        Assert.Equal(1f, sampler.sunPower);
         var direction = new Vector3(0.2f, 0.9f, -0.4f).normalized;
         var expected = new RidgedMultifractal(6f, sampler.lacunarity, sampler.octaves, sampler.Seed, QualityMode.Medium);
         Assert.Equal((float)expected.GetValue(direction), sampler.GetHeight(direction));

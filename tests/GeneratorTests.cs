@@ -38,15 +38,17 @@ public class GeneratorTests
         return gen;
     }
 
-    /// <summary>Calls Collect on the generator at its first sample, as a tile destroyed mid-run does.</summary>
+    /// <summary>Calls Collect on the generator at its first sample, as a tile destroyed mid-run does, or fails.</summary>
     class CollectingSampler : IPlanetSampler
     {
         public IMeshGenerator generator;
+        public bool fail;
         public int Seed { get; set; }
         public float Size { get; set; }
         public float SurfaceHeight { get { return 10f; } }
         public float GetHeight(Vector3 pos)
         {
+            if (fail) throw new InvalidOperationException("no height");
             if (generator.State == GenState.Generating) generator.Collect();
             return 0f;
         }
@@ -183,7 +185,7 @@ public class GeneratorTests
     }
 
     [Fact]
-    public void CollectDuringARunMakesEachGeneratorEndIdle()
+    public void CollectDuringARunOrASamplerErrorMakesEachGeneratorEndIdle()
     {
         Host.Reset();
         Settings(8);
@@ -192,6 +194,13 @@ public class GeneratorTests
             var sampler = new CollectingSampler { generator = mesh, Size = 1000f };
             mesh.State = GenState.Generating;
             mesh.GenMesh(Tile(sampler, Side.Top, new Rect(0, 0, 1, 1)), sampler);
+            Assert.True(GenState.Idle == mesh.State, mesh.GetType().Name + " ended " + mesh.State);
+        }
+        // A failed run is not shown as Done (MeshGenV2 catches nothing).
+        foreach (IMeshGenerator mesh in new IMeshGenerator[] { new MeshGenV1(), new MeshGenV3(), new MeshGenV4() })
+        {
+            var failing = new CollectingSampler { generator = mesh, Size = 1000f, fail = true };
+            mesh.GenMesh(Tile(failing, Side.Top, new Rect(0, 0, 1, 1)), failing);
             Assert.True(GenState.Idle == mesh.State, mesh.GetType().Name + " ended " + mesh.State);
         }
     }
@@ -226,6 +235,10 @@ public class GeneratorTests
             var planet = new GameObject("Planet");
             planet.SetActive(false);
             var sampler = (PlanetSamplerBase)planet.AddComponent(type);
+            // The base class's private ranged fields start out of range, so they must be set too.
+            sampler.Seed = -1;
+            sampler.Size = 0f;
+            sampler.SurfaceHeight = 0f;
             sampler.Randomize();
             int ranged = 0;
             for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
