@@ -53,8 +53,8 @@ public class CubeGen : MonoBehaviour {
 		// SubDivide.
 		if(SubDivs == 0 || SubDivs == 1)
 		{
-			foreach(var aa in transform.root.GetComponents(typeof(IPopulator))) {
-				Debug.Log(aa);
+			foreach(var populator in transform.root.GetComponents(typeof(IPopulator))) {
+				Debug.Log(populator);
 				
 			}
 		
@@ -113,8 +113,8 @@ public class CubeGen : MonoBehaviour {
 			{
 				Splitting = true;
 				children = new CubeGen[4];
-				for (int aa = 0; aa < 4; aa++) {
-					var go = new GameObject("Child" + aa);
+				for (int quadrant = 0; quadrant < 4; quadrant++) {
+					var go = new GameObject("Child" + quadrant);
 					go.transform.parent = transform;
 					go.transform.localScale = Vector3.one;
 					go.transform.localPosition = Vector3.zero;
@@ -127,24 +127,24 @@ public class CubeGen : MonoBehaviour {
 					// Children start hidden; the parent stays visible until all four are Ready,
 					// avoiding holes during the split.
 					go.GetComponent<MeshRenderer>().enabled = false;
-					children[aa] = go.AddComponent<CubeGen>();
-					children[aa].populators = this.populators;
-					children[aa].planet = planet;
-					children[aa].side = side;
-					children[aa].SubDivs = SubDivs + 1;
-					children[aa].renderer.material = renderer.material;
-					Rect subrect = subRect;
-					subrect.width /= 2;
-					subrect.height /=2;
+					children[quadrant] = go.AddComponent<CubeGen>();
+					children[quadrant].populators = this.populators;
+					children[quadrant].planet = planet;
+					children[quadrant].side = side;
+					children[quadrant].SubDivs = SubDivs + 1;
+					children[quadrant].renderer.material = renderer.material;
+					Rect childRect = subRect;
+					childRect.width /= 2;
+					childRect.height /=2;
 					// Quadrant order: 0 is (x,y), 1 is (x+w,y), 2 is (x+w,y+h), 3 is (x,y+h), each
 					// half the parent's size.
-					if (aa == 1 || aa == 2) {
-						subrect.x += subrect.width;
+					if (quadrant == 1 || quadrant == 2) {
+						childRect.x += childRect.width;
 					}
-					if (aa == 2 || aa == 3) {
-						subrect.y += subrect.height;
+					if (quadrant == 2 || quadrant == 3) {
+						childRect.y += childRect.height;
 					}
-					children[aa].subRect = subrect;
+					children[quadrant].subRect = childRect;
 				}
 			}
 		}
@@ -378,9 +378,9 @@ public class CubeGen : MonoBehaviour {
 		if (meshState == GenState.Done && texState == GenState.Done) {
 			Ready = true;
 			if (populators != null) {
-				foreach (var aa in populators) {
+				foreach (var populator in populators) {
 		
-					StartCoroutine (aa.Populate (this));
+					StartCoroutine (populator.Populate (this));
 				}
 			}
 			// The thread slot is released once both mesh and texture are done.

@@ -35,9 +35,9 @@ public class DynamicSubdiv : MonoBehaviour
 		}else
 		{
 			
-			var aa = Vector3.Distance(gameObject.collider.ClosestPointOnBounds(pos), pos);
+			var distance = Vector3.Distance(gameObject.collider.ClosestPointOnBounds(pos), pos);
 			int mod = 1;
-			if(aa < (gameObject.collider.bounds.extents.magnitude / 2f ) * mod)
+			if(distance < (gameObject.collider.bounds.extents.magnitude / 2f ) * mod)
 			{
 				gen.SubDivide();
 			}
@@ -45,7 +45,7 @@ public class DynamicSubdiv : MonoBehaviour
 			{
 				// Merge uses a larger distance than split (three halves of the parent's extent),
 				// so a tile does not flip between split and merged at the edge.
-				if(aa > (((gen.transform.parent.collider.bounds.extents.magnitude/2) * 3) * mod))
+				if(distance > (((gen.transform.parent.collider.bounds.extents.magnitude/2) * 3) * mod))
 				{
 					var par = gen.transform.parent.GetComponent<CubeGen>();
 					if(par != null)

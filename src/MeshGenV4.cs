@@ -264,42 +264,42 @@ public class MeshGenV4 : IMeshGenerator
             for (int i = 0; i < (MeshResolution + 2); i++)
             {
                 //Up
-                int firstSubject = i;
-                int secondSubject = (firstSubject + (MeshResolution + 2));
-                verts[firstSubject] = verts[secondSubject] * scaleVal;
-                normals[firstSubject] = normals[secondSubject];
+                int ringIndex = i;
+                int innerIndex = (ringIndex + (MeshResolution + 2));
+                verts[ringIndex] = verts[innerIndex] * scaleVal;
+                normals[ringIndex] = normals[innerIndex];
                 // This copies tangents before GenTangents runs, so it copies the previous run's
                 // values, or zeros the first time.
-                tangents[firstSubject] = tangents[secondSubject];
-                uvs[firstSubject] = uvs[secondSubject] + new Vector2(-oneUV, 0);
+                tangents[ringIndex] = tangents[innerIndex];
+                uvs[ringIndex] = uvs[innerIndex] + new Vector2(-oneUV, 0);
 
                 //Down
-                firstSubject = i + (MeshResolution + 1) * (MeshResolution + 2);
-                secondSubject = i + (MeshResolution) * (MeshResolution + 2);
-                verts[firstSubject] = verts[secondSubject] * scaleVal;
-                normals[firstSubject] = normals[secondSubject];
-                tangents[firstSubject] = tangents[secondSubject];
-                uvs[firstSubject] = uvs[secondSubject] + new Vector2(oneUV, 0);
+                ringIndex = i + (MeshResolution + 1) * (MeshResolution + 2);
+                innerIndex = i + (MeshResolution) * (MeshResolution + 2);
+                verts[ringIndex] = verts[innerIndex] * scaleVal;
+                normals[ringIndex] = normals[innerIndex];
+                tangents[ringIndex] = tangents[innerIndex];
+                uvs[ringIndex] = uvs[innerIndex] + new Vector2(oneUV, 0);
             }
             // The left and right pass runs after up and down, so the four corners take their
             // values from ring vertices already filled.
             for (int i = 0; i < (MeshResolution + 2); i++)
             {
                 //Left
-                int firstSubject = i * (MeshResolution + 2);
-                int secondSubject = i * (MeshResolution + 2) + 1;
-                verts[firstSubject] = verts[secondSubject] * scaleVal;
-                normals[firstSubject] = normals[secondSubject];
-                tangents[firstSubject] = tangents[secondSubject];
-                uvs[firstSubject] = uvs[secondSubject] + new Vector2(0, -oneUV);
+                int ringIndex = i * (MeshResolution + 2);
+                int innerIndex = i * (MeshResolution + 2) + 1;
+                verts[ringIndex] = verts[innerIndex] * scaleVal;
+                normals[ringIndex] = normals[innerIndex];
+                tangents[ringIndex] = tangents[innerIndex];
+                uvs[ringIndex] = uvs[innerIndex] + new Vector2(0, -oneUV);
 
                 //Right
-                firstSubject = i * (MeshResolution + 2) + (MeshResolution + 1);
-                secondSubject = i * (MeshResolution + 2) + (MeshResolution);
-                verts[firstSubject] = verts[secondSubject] * scaleVal;
-                normals[firstSubject] = normals[secondSubject];
-                tangents[firstSubject] = tangents[secondSubject];
-                uvs[firstSubject] = uvs[secondSubject] + new Vector2(0, oneUV);
+                ringIndex = i * (MeshResolution + 2) + (MeshResolution + 1);
+                innerIndex = i * (MeshResolution + 2) + (MeshResolution);
+                verts[ringIndex] = verts[innerIndex] * scaleVal;
+                normals[ringIndex] = normals[innerIndex];
+                tangents[ringIndex] = tangents[innerIndex];
+                uvs[ringIndex] = uvs[innerIndex] + new Vector2(0, oneUV);
             }
 
             // Tangents come last so they include the ring triangles.

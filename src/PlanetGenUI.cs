@@ -30,8 +30,8 @@ public partial class PlanetGenUI : MonoBehaviour {
 	public GameObject spawned;
 	
 	private bool selectSampler = true;
-	private Type sampler;
-	private IPlanetSampler aSampler;
+	private Type samplerType;
+	private IPlanetSampler sampler;
 	
 	
 	public List<FeatureUI> features;
@@ -82,8 +82,8 @@ public partial class PlanetGenUI : MonoBehaviour {
 					// Kept inactive, so the sampler wakes only at Generate, with the values set here.
 					spawned = (GameObject)Instantiate(PlanetPrefab);
 					spawned.SetActive(false);
-					sampler = type;
-					aSampler = (IPlanetSampler)spawned.AddComponent(type);
+					samplerType = type;
+					sampler = (IPlanetSampler)spawned.AddComponent(type);
 					features.Clear();
 					selectSampler = false;
 				}
@@ -92,16 +92,16 @@ public partial class PlanetGenUI : MonoBehaviour {
 		}
 		
 		// The fields Randomize sets: public ones and private [SerializeField] ones, base classes included.
-		for (Type type = sampler; type != typeof(MonoBehaviour); type = type.BaseType)
+		for (Type type = samplerType; type != typeof(MonoBehaviour); type = type.BaseType)
 		{
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				if (field.IsPublic || field.GetCustomAttributes(typeof(SerializeField), true).Length > 0)
-					FieldToUI(field, aSampler);
+					FieldToUI(field, sampler);
 			}
 		}
 		if (GUILayout.Button("Randomize"))
-			((PlanetSamplerBase)aSampler).Randomize();
+			((PlanetSamplerBase)sampler).Randomize();
 		
 		foreach (Type type in types)
 		{

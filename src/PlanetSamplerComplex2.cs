@@ -96,13 +96,13 @@ public class PlanetSamplerComplex2 : PlanetSamplerBase, IPlanetSampler
         pos = pos.normalized;
         float dist = Mathf.Abs(pos.y);
         float sun = (1f - dist);
-        float height = 0f;
-        float treg = GetHeight(pos);
-        if (treg > 0.6f)
-            height -= (treg - 0.6f) / 1f;
+        float altitudeOffset = 0f;
+        float height = GetHeight(pos);
+        if (height > 0.6f)
+            altitudeOffset -= (height - 0.6f) / 1f;
         // Jitter and moisture come from raw billow, not the scaled branch.
         float rand = (float)billow.GetValue(pos * 2f) * 0.2f;
-        return baseTemperature + sun * sunPower + height + (rand - 0.1f);
+        return baseTemperature + sun * sunPower + altitudeOffset + (rand - 0.1f);
     }
 
     public override float GetMoisture(Vector3 pos)

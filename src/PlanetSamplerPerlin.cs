@@ -43,12 +43,12 @@ public class PlanetSamplerPerlin : PlanetSamplerBase, IPlanetSampler
         pos = pos.normalized;
         float dist = Mathf.Abs(pos.y);
         float sun = (1f - dist);
-        float height = 0f;
-        float treg = GetHeight(pos);
-        if (treg > 0.6f)
-            height -= (treg - 0.6f) / 1f;
+        float altitudeOffset = 0f;
+        float height = GetHeight(pos);
+        if (height > 0.6f)
+            altitudeOffset -= (height - 0.6f) / 1f;
         float rand = (float)gen2.GetValue(pos) * 0.2f;
-        return baseTemperature + sun * sunPower + height + (rand - 0.1f);
+        return baseTemperature + sun * sunPower + altitudeOffset + (rand - 0.1f);
     }
 
     public override float GetMoisture(Vector3 pos)

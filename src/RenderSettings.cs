@@ -152,8 +152,8 @@ public class RenderSettings : MonoBehaviour
 			// again.
 			if (bloom != value) {
 				bloom = value;
-				foreach (var _i in GetComponentsInChildren<Bloom>()) {
-					_i.enabled = value;
+				foreach (var effect in GetComponentsInChildren<Bloom>()) {
+					effect.enabled = value;
 				}
 			}
 		}
@@ -165,8 +165,8 @@ public class RenderSettings : MonoBehaviour
 			if (aa != value) 
 			{
 				aa = value;
-				foreach (var _i in GetComponentsInChildren<AntialiasingAsPostEffect>()) {
-					_i.enabled = value;
+				foreach (var effect in GetComponentsInChildren<AntialiasingAsPostEffect>()) {
+					effect.enabled = value;
 				}
 			}
 		}
