@@ -85,7 +85,7 @@ public class CubeGen : MonoBehaviour {
 		{
 			// A held thread slot must be returned on destroy, or the shared thread count stays
 			// raised forever.
-			RenderSettings.Instance.CurrentThreads--;;
+			RenderSettings.Instance.CurrentThreads--;
 			GotThread = false;
 		}
 		if(texGen != null)
@@ -182,7 +182,7 @@ public class CubeGen : MonoBehaviour {
 		children = null;
 		if(GotThread)
 		{
-			RenderSettings.Instance.CurrentThreads--;;
+			RenderSettings.Instance.CurrentThreads--;
 			GotThread = false;
 		}
 		if(texGen != null)
@@ -385,7 +385,7 @@ public class CubeGen : MonoBehaviour {
 			}
 			// The thread slot is released once both mesh and texture are done.
 			if (GotThread) {
-				RenderSettings.Instance.CurrentThreads--;;
+				RenderSettings.Instance.CurrentThreads--;
 				GotThread = false;
 			}
 		}

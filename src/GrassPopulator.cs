@@ -68,7 +68,7 @@ public class GrassPopulator : MonoBehaviour, IPopulator
         // Patches at any other subdivision level get no grass.
         if (gen.SubDivs == subDivMin)
         {
-            float halfRes = (float)(Resolution / 2.0);
+            float halfRes = Resolution / 2f;
             Rect subRect = gen.subRect;
             // Visits the grid in a 4 × 4 interleave, one phase per frame. With Resolution 16 that
             // is 16 frames of 16 points each, and each phase covers the whole patch sparsely.
@@ -155,9 +155,6 @@ public class GrassPopulator : MonoBehaviour, IPopulator
                                 }
 
                                 Vector3 spherePos = pos.normalized;
-                                // This height is never used; requirements.Check samples height
-                                // again.
-                                float height = planet.GetHeight(spherePos);
 
                                 if (requirements.Check(planet, spherePos))
                                 {

@@ -195,8 +195,8 @@ public class MeshGenV2 : IMeshGenerator
                 {
                     // UVs span 0 to 1 across the stored grid, so each texture seam lines up with a
                     // patch edge.
-                    float u = (float)i / (MeshResolution - 1f);
-                    float v = (float)j / (MeshResolution - 1f);
+                    float u = i / (MeshResolution - 1f);
+                    float v = j / (MeshResolution - 1f);
 
                     uvs[(i) * MeshResolution + (j)] = new Vector2(u, v);
 

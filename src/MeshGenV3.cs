@@ -205,8 +205,8 @@ public class MeshGenV3 : IMeshGenerator
                     }
                     else
                     {
-                        float u = (float)i / (MeshResolution - 1f);
-                        float v = (float)j / (MeshResolution - 1f);
+                        float u = i / (MeshResolution - 1f);
+                        float v = j / (MeshResolution - 1f);
 
                         uvs[(i) * MeshResolution + (j)] = new Vector2(u, v);
 

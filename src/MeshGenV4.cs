@@ -190,8 +190,8 @@ public class MeshGenV4 : IMeshGenerator
                         // The skirt ring uses stride MeshResolution + 2, not MeshResolution.
                         verts[(i + 1) * (MeshResolution + 2) + (j + 1)] = point;
 
-                        float u = (float)i / (MeshResolution - 1f);
-                        float v = (float)j / (MeshResolution - 1f);
+                        float u = i / (MeshResolution - 1f);
+                        float v = j / (MeshResolution - 1f);
 
                         uvs[(i + 1) * (MeshResolution + 2) + (j + 1)] = new Vector2(u, v);
                     }

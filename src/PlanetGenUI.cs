@@ -186,7 +186,7 @@ public partial class PlanetGenUI : MonoBehaviour {
 					fieldInfo.SetValue(target, integer);
 			break;
 			case "System.Boolean":
-				fieldInfo.SetValue(target, Convert.ToBoolean(GUILayout.Toggle((bool)fieldInfo.GetValue(target), "!")));
+				fieldInfo.SetValue(target, GUILayout.Toggle((bool)fieldInfo.GetValue(target), "!"));
 			break;
 			case "UnityEngine.GameObject":
 				GUILayout.Label("GameObj");

@@ -34,7 +34,7 @@ namespace Assets.Scripts.Gen.Populator
             // Only patches at exactly this subdivision level are populated, so objects are not
             // duplicated across levels.
             if (gen.SubDivs != subDivMin) yield break;
-            float halfRes = (float)Resolution / 2f;
+            float halfRes = Resolution / 2f;
             Rect subRect = gen.subRect;
             for (int fx = 0; fx < frameSpread; fx++)
             {
@@ -114,7 +114,6 @@ namespace Assets.Scripts.Gen.Populator
                             }
 
                             Vector3 spherePos = pos.normalized;
-                            float height = planet.GetHeight(spherePos);
                             // id is the populee index and feeds the seeded roll in Populee.Check.
                             int id = 0;
 
