@@ -6,12 +6,10 @@ using UnityEngine;
 /// </summary>
 public class CubeGenDebug : MonoBehaviour
 {
-    // Fields
     public bool active;
     private CubeGen gen;
     private Material oldmat;
 
-    // Methods
     private void Activate()
     {
         this.oldmat = this.renderer.material;

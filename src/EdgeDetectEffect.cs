@@ -1,13 +1,10 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 [AddComponentMenu("Image Effects/Edge Detection (Color)"), ExecuteInEditMode]
 public class EdgeDetectEffect : ImageEffectBase
 {
-    // Fields
     public float threshold = 0.2f;
 
-    // Methods
     private void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
         // Squared before it reaches the shader: 0.2 becomes 0.04.
