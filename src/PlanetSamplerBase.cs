@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -7,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public class PlanetSamplerBase : MonoBehaviour, IPlanetSampler
 {
-    static Dictionary<string, int> difficultyMultipliers;
-
     [Range(0, 500000)]
     [SerializeField]
     private int seed;

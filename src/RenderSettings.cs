@@ -21,7 +21,7 @@ public class RenderSettings : MonoBehaviour
 	
 	public int CurrentThreads;
 	
-	public float secondsAhead = 5f; // maximum amount of time a thread can live before being discarded, to be recreated by the game engine
+	public float secondsAhead = 5f; // how far ahead of the ship, in seconds, tiles look when deciding to split
 	
 	private ThreadPooler pool;
 	
