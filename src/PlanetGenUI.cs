@@ -92,14 +92,8 @@ public partial class PlanetGenUI : MonoBehaviour {
 		}
 		
 		// The fields Randomize sets: public ones and private [SerializeField] ones, base classes included.
-		for (Type type = samplerType; type != typeof(MonoBehaviour); type = type.BaseType)
-		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (field.IsPublic || field.GetCustomAttributes(typeof(SerializeField), true).Length > 0)
-					FieldToUI(field, sampler);
-			}
-		}
+		foreach (FieldInfo field in PlanetSamplerBase.SerializedFields(samplerType))
+			FieldToUI(field, sampler);
 		if (GUILayout.Button("Randomize"))
 			((PlanetSamplerBase)sampler).Randomize();
 		

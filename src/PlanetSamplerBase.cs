@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -56,17 +57,27 @@ public class PlanetSamplerBase : MonoBehaviour, IPlanetSampler
     /// </summary>
     public virtual void Randomize()
     {
-        // Each class in the chain is read on its own, as a type's fields leave out its bases' private ones.
-        for (System.Type type = GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+        foreach (FieldInfo field in SerializedFields(GetType()))
+            RandomizeField(field, this);
+        // Awake is called again so noise generators are rebuilt from the new values.
+        Awake();
+    }
+
+    /// <summary>
+    /// The public fields and the private [SerializeField] ones of type and its bases up to
+    /// MonoBehaviour; each class in the chain is read on its own, as a type's fields leave out its
+    /// bases' private ones.
+    /// </summary>
+    public static IEnumerable<FieldInfo> SerializedFields(System.Type type)
+    {
+        for (; type != typeof(MonoBehaviour); type = type.BaseType)
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (field.IsPrivate && field.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
-                RandomizeField(field, this);
+                if (field.IsPublic || field.GetCustomAttributes(typeof(SerializeField), true).Length > 0)
+                    yield return field;
             }
         }
-        // Awake is called again so noise generators are rebuilt from the new values.
-        Awake();
     }
 
     void RandomizeField(FieldInfo fieldInfo, object target)
