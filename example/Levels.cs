@@ -157,6 +157,7 @@ public static class Levels
         particles.AddComponent<ParticleRenderer>();
         particles.AddComponent<ParticleAnimator>();
         particles.AddComponent<ParticleEmitter>();
+        particles.SetActive(false);
 
         var cam = camera.AddComponent<Camera>();
         var settings = camera.AddComponent<RenderSettings>();

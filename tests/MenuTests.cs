@@ -67,11 +67,11 @@ public class MenuTests
         Assert.False(camera.GetComponent<Bloom>().enabled);
         Assert.Equal(LightShadows.None, settings.sun.shadows);
 
-        Play.Click("Particles");
-        Play.Click("Particles");
         Assert.Null(Play.Find("Particles"));
         Play.Click("Particles");
         Assert.NotNull(Play.Find("Particles"));
+        Play.Click("Particles");
+        Assert.Null(Play.Find("Particles"));
         Play.Click("Wireframe mode");
         Play.Click("Grass?");
         Play.Click("Plants / Features?");
